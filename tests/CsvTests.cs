@@ -29,7 +29,7 @@ namespace QrCodeLabel.Tests
 				Assert.Equal("ボルト, M6", grid.Rows[0].Cells["品名"].Value);
 				Assert.True(Helper.Get<Panel>(form, "panel2nd").Visible);
 			}
-			Assert.Equal(dir, new IniFile() { path = Program.ini.path }.IniReadValue("General", "CsvFolder"));
+			Assert.Equal(dir, Program.ini.IniReadValue("General", "CsvFolder"));
 		}
 
 		/// <summary>
