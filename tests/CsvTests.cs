@@ -28,6 +28,12 @@ namespace QrCodeLabel.Tests
 				Assert.Equal(2, grid.Rows.Count);
 				Assert.Equal("ボルト, M6", grid.Rows[0].Cells["品名"].Value);
 				Assert.True(Helper.Get<Panel>(form, "panel2nd").Visible);
+
+				// 発行後の初期化のあと、同じファイルをもう一度読み込める
+				Helper.Call(form, "_init");
+				Helper.Call(form, "textBoxCsv_Validated", textBox, null);
+				Assert.Equal(2, grid.Rows.Count);
+				Assert.True(Helper.Get<Panel>(form, "panel2nd").Visible);
 			}
 			Assert.Equal(dir, Program.ini.IniReadValue("General", "CsvFolder"));
 		}

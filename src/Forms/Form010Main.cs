@@ -107,6 +107,8 @@ namespace QrCodeLabel.Forms
 			// CSVファイルデータテーブルクリア
 			dtCsv.Clear();
 			panel2nd.Visible = false;
+			// 以前入力したCSVファイル名クリア（同じファイルを再度読み込めるように）
+			oldFileName = "";
 
 			// CSVファイル入力ボックスにフォーカス
 			textBoxCsv.Focus();
@@ -156,8 +158,8 @@ namespace QrCodeLabel.Forms
 				return;
 			}
 			// The Validated event fires on every focus loss; skipping an unchanged path avoids
-			// rereading the file and redrawing the grid. The browse button clears oldFileName so
-			// that choosing the same file again still reloads it.
+			// rereading the file and redrawing the grid. The browse button and the reset clear
+			// oldFileName so that the same file can still be loaded again.
 			if (textBoxCsv.Text.Trim().Equals(oldFileName)) {
 				return;
 			}
